@@ -6,12 +6,9 @@ using Prism.Ioc;
 using Prism.Modularity;
 
 using BRAVANIA.Motion.Abstractions;
-using BRAVANIA.Motion.Services;
 
 using BRAVANIA.Plugin.SDK;
 using BRAVANIA.Plugin.SDK.Registration;
-using BRAVANIA.Machine.Contracts.Contract;
-using BRAVANIA.Motion.Contracts.Abstractions;
 
 namespace Plugin.Motion.Adlink
 {
