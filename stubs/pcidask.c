@@ -17,6 +17,11 @@
 
 static int slot_of[MAX_HANDLES]; /* slot + 1 per handle, 0 when free */
 
+static int registered(unsigned short handle)
+{
+    return handle < MAX_HANDLES && slot_of[handle];
+}
+
 short Register_Card(unsigned short cardType, unsigned short cardNum)
 {
     const char *p = getenv("PCIDASK_CARDS");
@@ -44,7 +49,7 @@ short Register_Card(unsigned short cardType, unsigned short cardNum)
 
 short Release_Card(unsigned short cardNumber)
 {
-    if (cardNumber >= MAX_HANDLES || !slot_of[cardNumber])
+    if (!registered(cardNumber))
         return NOT_REGISTERED;
     slot_of[cardNumber] = 0;
     return 0;
@@ -53,7 +58,7 @@ short Release_Card(unsigned short cardNumber)
 short AI_VReadChannel(unsigned short cardNumber, unsigned short channel, unsigned short adRange, double *voltage)
 {
     *voltage = 0;
-    if (cardNumber >= MAX_HANDLES || !slot_of[cardNumber])
+    if (!registered(cardNumber))
         return NOT_REGISTERED;
     char name[32];
     snprintf(name, sizeof name, "PCIDASK_AI_%d", slot_of[cardNumber] - 1);
@@ -71,7 +76,7 @@ short AI_VReadChannel(unsigned short cardNumber, unsigned short channel, unsigne
 
 short AO_VWriteChannel(unsigned short cardNumber, unsigned short channel, double voltage)
 {
-    if (cardNumber >= MAX_HANDLES || !slot_of[cardNumber])
+    if (!registered(cardNumber))
         return NOT_REGISTERED;
     if (!(fabs(voltage) <= 10))
         return VOLTAGE_OUT_OF_RANGE;
