@@ -1,3 +1,5 @@
+using Plugin.Motion.Adlink.SDK;
+
 using BRAVANIA.Core.Cfg;
 
 using System.ComponentModel.DataAnnotations;
@@ -19,7 +21,7 @@ namespace Plugin.Motion.Adlink.Models
         /// <summary>AI 卡类型编码（PCI_9114DG=24，PCI_6208V=1 等）。</summary>
         [Display(Name = "AdlinkDask.Settings.AiCardTypeCode", GroupName = "AdlinkDask.Group.AnalogIn", Order = 20)]
         [Range(0, 999)]
-        public int AiCardTypeCode { get; set; } = 24;
+        public int AiCardTypeCode { get; set; } = PciDask.PCI_9114DG;
 
         /// <summary>每张 AI 卡的通道数。</summary>
         [Display(Name = "AdlinkDask.Settings.AiChannelsPerCard", GroupName = "AdlinkDask.Group.AnalogIn", Order = 30)]
@@ -29,12 +31,12 @@ namespace Plugin.Motion.Adlink.Models
         /// <summary>AI 量程编码（AD_B_10_V=1）。</summary>
         [Display(Name = "AdlinkDask.Settings.AiRangeCode", GroupName = "AdlinkDask.Group.AnalogIn", Order = 40)]
         [Range(0, 99)]
-        public int AiRangeCode { get; set; } = 1;
+        public int AiRangeCode { get; set; } = PciDask.AD_B_10_V;
 
         /// <summary>AO 卡类型编码。</summary>
         [Display(Name = "AdlinkDask.Settings.AoCardTypeCode", GroupName = "AdlinkDask.Group.AnalogOut", Order = 20)]
         [Range(0, 999)]
-        public int AoCardTypeCode { get; set; } = 1;
+        public int AoCardTypeCode { get; set; } = PciDask.PCI_6208V;
 
         /// <summary>每张 AO 卡的通道数。</summary>
         [Display(Name = "AdlinkDask.Settings.AoChannelsPerCard", GroupName = "AdlinkDask.Group.AnalogOut", Order = 30)]
